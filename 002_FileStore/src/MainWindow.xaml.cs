@@ -144,7 +144,7 @@ namespace FileStore
 
                         //validate if its shared or home
                         string sharedId = Utility.GetSharedFolderGUID();
-                        string homeId = Utility.GetSharedFolderGUID();
+                        string homeId = Utility.GetHomeFolderGUID();
                         // Only the top-level items are checked. If one of them matches the shared
                         // or home folder id, the data is taken as a full snapshot and replaces
                         // MainModel; otherwise it is treated as a partial update and merged into

@@ -208,11 +208,11 @@ namespace FileStore.Model
 
         /// <summary>
         /// isFileDownloaded is recomputed on every read, so bindings refresh only when this is
-        /// called with FileDownload.
+        /// called with DOWNLOADSTATUS.
         /// </summary>
         public void Update(FileUpdateType type)
         {
-            if (type == FileUpdateType.FileDownload)
+            if (type == FileUpdateType.DOWNLOADSTATUS)
             {
                 OnPropertyChanged("isFileDownloaded");
                 OnPropertyChanged("DownloadIconVisibility");

@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using FileStore.Common;
 using FileStore.Enum;
-using FileStore.Manager;
+using System.IO;
 using FileStore.Model;
 using FileStore.Support;
 
