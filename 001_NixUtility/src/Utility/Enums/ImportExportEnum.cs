@@ -1,0 +1,11 @@
+namespace Utility.Enums
+{
+    /// <summary>
+    /// Whether a settings file is read in or written out.
+    /// </summary>
+    public enum ImportExportEnum
+    {
+        Import,
+        Export
+    }
+}
