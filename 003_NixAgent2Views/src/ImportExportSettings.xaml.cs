@@ -201,7 +201,7 @@ namespace NixAgent2.Views
 
                     NixSettings NS = new NixSettings();
                     NS.CheckSettings();
-                    MainWindow.mainWindow.SettingsView.NixService = NS.EnableNix;
+                    MainWindow.mainWindow.SettingsView.nixService = NS.EnableNix;
                     MainWindow.mainWindow.NixSettings = NS;
                     SettingsHelper.Save(MainWindow.mainWindow.NixSettings);
                     MainWindow.mainWindow.RefreshSettings();
@@ -308,7 +308,7 @@ namespace NixAgent2.Views
                 settings.DeviceID = string.Empty;
                 MainWindow.mainWindow.NixSettings = settings;
                 SettingsHelper.Save(MainWindow.mainWindow.NixSettings);
-                MainWindow.mainWindow.SettingsView.NixService = settings.EnableNix;
+                MainWindow.mainWindow.SettingsView.nixService = settings.EnableNix;
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     LoadMainView();
