@@ -11,13 +11,13 @@ namespace NixAgent2.Utility
 		/// <summary>
 		/// Set a WinInet option, such as clearing the cache, for the given handle
 		/// </summary>
-		[DllImport("wininet.dll", SetLastError = true)]
+		[DllImport("wininet.dll")]
 		public static extern bool InternetSetOption(IntPtr hInternet, int dwOption, IntPtr lpBuffer, int dwBufferLength);
 
 		/// <summary>
 		/// Set a WinInet option, such as the cookie behaviour, for the given handle
 		/// </summary>
-		[DllImport("wininet.dll", SetLastError = true)]
+		[DllImport("wininet.dll")]
 		public static extern bool InternetSetOption(int hInternet, int dwOption, IntPtr lpBuffer, int dwBufferLength);
 	}
 }
