@@ -56,7 +56,7 @@ namespace NixAgent2.Views
 		/// <param name="e">RoutedEventArgs</param>
 		private void Button_OK(object sender, RoutedEventArgs e)
 		{
-			if (!string.IsNullOrWhiteSpace(NewAccountID.Text))
+			if (!string.IsNullOrWhiteSpace(NewAccountID.Text) && NewAccountID.Text != CurrentAccountID)
 			{
 				MainWindow.mainWindow.NixSettings.CustomerID = NewAccountID.Text;
 				MainWindow.mainWindow.NixSettings.DeviceID = null;

@@ -252,18 +252,21 @@ namespace NixAgent2.Views
                 request.Timeout = 20000;
                 request.KeepAlive = true;
                 ShowRing();
-                request.BeginGetResponse(result =>
+                IAsyncResult asyncResult = request.BeginGetResponse(result =>
                 {
                     try
                     {
                         if (result != null)
                         {
-                            System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.EndGetResponse(result);
-                            loadSettings = response.StatusCode == System.Net.HttpStatusCode.OK;
+                            using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)request.EndGetResponse(result))
+                            {
+                                loadSettings = response.StatusCode == System.Net.HttpStatusCode.OK;
+                            }
                         }
                     }
                     catch (Exception e)
                     {
+                        (e as System.Net.WebException)?.Response?.Close();
                         Logger.LogException(e);
                     }
                     finally
@@ -282,6 +285,8 @@ namespace NixAgent2.Views
                         HideRing();
                     }
                 }, null);
+                // BeginGetResponse ignores Timeout, so the request is aborted once it runs out.
+                ThreadPool.RegisterWaitForSingleObject(asyncResult.AsyncWaitHandle, (state, timedOut) => { if (timedOut) request.Abort(); }, null, request.Timeout, true);
             }
             else
             {

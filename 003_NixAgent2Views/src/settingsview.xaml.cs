@@ -288,6 +288,7 @@ namespace NixAgent2.Views
                 return;
             }
 
+            currentAccountId = MainWindow.mainWindow.NixSettings.CustomerID;
             AccountIdView.CurrentAccountID = MainWindow.mainWindow.NixSettings.CustomerID;
             AccountIdView.NewAccountID.Text = MainWindow.mainWindow.NixSettings.CustomerID;
             ShowAccountIDPanel();
@@ -429,9 +430,8 @@ namespace NixAgent2.Views
         }
 
         /// <summary>
-        /// Compares the stored customer ID with currentAccountId and, on any difference, empties
-        /// the device ID and saves. currentAccountId is static, stays empty here and is never
-        /// assigned in this class, so any non-empty customer ID counts as changed.
+        /// Compares the stored customer ID with currentAccountId, the one stored when the editor
+        /// opened, and, on any difference, empties the device ID and saves.
         /// </summary>
         public void CheckAccountId()
         {
@@ -439,9 +439,7 @@ namespace NixAgent2.Views
             if (mw != null)
             {
                 var settings = mw.NixSettings;
-                // Equals on currentAccountId throws if it is null, and returns false when
-                // CustomerID is null, which also clears the device ID.
-                if (!currentAccountId.Equals(settings.CustomerID))
+                if (!string.Equals(currentAccountId, settings.CustomerID))
                 {
                     //update device id if current customer id has changed
                     settings.DeviceID = "";
