@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using FileStore.Model;
 
 namespace FileStore.Common
@@ -8,9 +9,9 @@ namespace FileStore.Common
         public bool Equals(FileSharingPolicyModel x, FileSharingPolicyModel y)
         {
             
-                // Both items and their subItemsJsonArray must be non-null; collection Equals
-                // compares references, so only a shared collection matches.
-                return x.subItemsJsonArray.Count == y.subItemsJsonArray.Count && x.subItemsJsonArray.Equals(y.subItemsJsonArray);
+                // Both items and their subItemsJsonArray must be non-null; the lists match when
+                // they hold the same items in the same order.
+                return x.subItemsJsonArray.Count == y.subItemsJsonArray.Count && x.subItemsJsonArray.SequenceEqual(y.subItemsJsonArray);
             
         }
 
@@ -21,7 +22,7 @@ namespace FileStore.Common
                 return 0;
             }
 
-            return obj.GetHashCode();
+            return obj.subItemsJsonArray.Count;
         }
     }
 }

@@ -105,14 +105,15 @@ namespace FileStore.Common
             }
             else
             {
-                // This can be null when the cached text fails to parse, and the lookups below
-                // would then throw.
+                // This is null when the text fails to parse.
                 fileSharingPolicyModel.subItemsJsonArray = GetSubJsonArray(fileStorepath);
             }
             // Shared and Home are added only when missing, so a listing loaded twice never ends up
             // with duplicate root folders.
             if (includeHomeShared)
             {
+                // Text that failed to parse still gets a list for Shared and Home to go into.
+                fileSharingPolicyModel.subItemsJsonArray = fileSharingPolicyModel.subItemsJsonArray ?? new ObservableCollection<FileSharingPolicyModel>();
                 var items = fileSharingPolicyModel.subItemsJsonArray;
                 var Share = fileSharingPolicyModel.subItemsJsonArray.Where(x => x.GUID == GetSharedFolderGUID()).FirstOrDefault();
                 var Home = fileSharingPolicyModel.subItemsJsonArray.Where(x => x.GUID == GetHomeFolderGUID()).FirstOrDefault();
@@ -245,13 +246,11 @@ namespace FileStore.Common
                             blank = false;
                             string nodevalue = r.ReadContentAsString();
 
-                            // Unlike text nodes, CDATA is stored only the first time a key is
-                            // seen; later CDATA values for the same path are dropped.
                             if (!ValueArray.ContainsKey(Nodekeyvalue))
                             {
                                 ValueArray[Nodekeyvalue] = new List<string>();
-                                ValueArray[Nodekeyvalue].Add(nodevalue);
                             }
+                            ValueArray[Nodekeyvalue].Add(nodevalue);
                         }
                         if (r.NodeType == XmlNodeType.EndElement)
                         {
@@ -271,8 +270,9 @@ namespace FileStore.Common
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LogException(ex);
             }
         }
 
@@ -563,9 +563,8 @@ namespace FileStore.Common
             }
             catch (Exception)
             {
-                // After any error the shared dictionary is set to null, and later calls then throw
-                // straight into this same handler.
-                dictionary = null;
+                // This call fails; the shared dictionary stays for later calls.
+                return null;
             }
             return dictionary;
         }

@@ -91,9 +91,9 @@ namespace FileStore.Model
             get
             {
                 int downloadProgress = 0;
-                // Both counts must be reported before a percentage is computed; otherwise it stays
-                // 0.
-                if (BytesDownloaded != -1 && TotalBytes != -1)
+                // Both counts must be reported, and the total above zero, before a percentage is
+                // computed; otherwise it stays 0.
+                if (BytesDownloaded != -1 && TotalBytes > 0)
                 {
                     // Double division truncated, e.g. 2047 of 2048 bytes gives 99.95, so 99; 100
                     // shows only when complete.

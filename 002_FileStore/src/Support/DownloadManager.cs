@@ -179,6 +179,7 @@ namespace FileStore.Support
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 Utility.LogException(ex);
                 ReceivedResponse("Sync Failed");
             }
@@ -265,6 +266,7 @@ namespace FileStore.Support
             catch (Exception ex)
             {
                 Utility.LogException(ex);
+                ReceivedResponse("Sync Failed");
             }
         }
 

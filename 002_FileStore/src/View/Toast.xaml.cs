@@ -29,6 +29,7 @@ namespace FileStore.View
 
         private void Timer_Tick(object sender, EventArgs e)
         {
+            ((DispatcherTimer)sender).Stop();
             this.Close();
         }
     }
