@@ -249,13 +249,15 @@ namespace FileStore
             try
             {
                 // The stack is cleared before the button checks, so Back hides and upload turns
-                // off at the root.
+                // off at the root, which gets the new list and is shown again.
                 ClearStack();
                 CheckButtonVisibility();
-                CurrentModel.subItemsJsonArray = fileSharingModel;
-                // Assigning the child list does not go through the CurrentModel setter, so the
-                // change is raised here for the ListView binding.
+                MainModel.subItemsJsonArray = fileSharingModel;
+                CurrentModel = MainModel;
+                // The root may already be CurrentModel, so the change is raised here for the
+                // ListView binding.
                 OnPropertyChanged("CurrentModel");
+                UpdateFolderPath();
             }
             catch (Exception ex)
             {
@@ -269,8 +271,8 @@ namespace FileStore
         {
             try
             {
-                CheckButtonVisibility();
                 CurrentModel = fileSharingModel;
+                CheckButtonVisibility();
                 OnPropertyChanged("CurrentModel");
             }
             catch (Exception ex)
@@ -715,10 +717,10 @@ namespace FileStore
 
         public void DeleteFiles(List<FileSharingPolicyModel> ListOfFiles)
         {
-            try
+            // Each file has its own try, so a failed delete leaves the remaining files to go on.
+            for (int i = 0; i < ListOfFiles.Count; i++)
             {
-                // One try wraps the whole loop, so a failed delete stops the remaining files.
-                for (int i = 0; i < ListOfFiles.Count; i++)
+                try
                 {
                     var selectedItem = ListOfFiles[i];
 
@@ -737,10 +739,10 @@ namespace FileStore
                         }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                Utility.LogException(ex);
+                catch (Exception ex)
+                {
+                    Utility.LogException(ex);
+                }
             }
         }
         #endregion
@@ -932,11 +934,9 @@ namespace FileStore
                         ObservableCollection<FileSharingPolicyModel> list = new ObservableCollection<FileSharingPolicyModel>();
                         list.Add(fileModel);
 
-                        StatusView.RemoveFileInMainListEvent += (h, s) =>
-                        {
-                            var model = Utility.FindFileSharingModel((h as FileSharingPolicyModel).GUID, MainModel);
-                            CurrentModel.subItemsJsonArray.Remove(model);
-                        };
+                        // Subscribed once, however many files are uploaded.
+                        StatusView.RemoveFileInMainListEvent -= StatusView_RemoveFileInMainList;
+                        StatusView.RemoveFileInMainListEvent += StatusView_RemoveFileInMainList;
 
                         StatusView.UploadDownloadlist = list;
                         StatusView.Visibility = System.Windows.Visibility.Visible;
@@ -951,6 +951,12 @@ namespace FileStore
             {
                 Utility.LogException(ex);
             }
+        }
+
+        private void StatusView_RemoveFileInMainList(object sender, EventArgs e)
+        {
+            var model = Utility.FindFileSharingModel((sender as FileSharingPolicyModel).GUID, MainModel);
+            CurrentModel.subItemsJsonArray.Remove(model);
         }
         #endregion
 

@@ -148,7 +148,7 @@ namespace FileStore.View
 
 
                     // The whole file is read into memory before sending. A missing or locked file
-                    // ends in the catch below and is only logged.
+                    // ends in the catch below, which marks the upload as failed.
                     byte[] bytes = System.IO.File.ReadAllBytes(CurrentItem.fileSource);
                     webClient.UploadDataCompleted += UploadCompleteCallback;
                     webClient.UploadProgressChanged += UploadProgressChanged;
@@ -160,6 +160,7 @@ namespace FileStore.View
                 catch (Exception ex)
                 {
                     Utility.LogException(ex);
+                    SelectedItem.UpdateUploadStatus(true, true);
                 }
             }
         }
@@ -222,7 +223,7 @@ namespace FileStore.View
                 // Abort() from StopDownload surfaces here as an exception. The partial file is
                 // deleted only for a user cancel. A stop caused by network loss keeps the file so
                 // it can be resumed.
-                if(CurrentItem.IsDownloadCancled)
+                if(SelectedItem.IsDownloadCancled)
                 {
                     System.IO.File.Delete(destinationFilePath);
                 }
@@ -237,7 +238,8 @@ namespace FileStore.View
                     stream.Dispose();
                 }
 
-                if (_fs != null)
+                // The using block has already closed the file unless it failed to open.
+                if (_fs != null && _fs.CanWrite)
                 {
                     _fs.Flush();
                     _fs.Close();
@@ -443,8 +445,9 @@ namespace FileStore.View
 
         /// <summary>
         /// When the network returns, an idle queue starts its next item. A busy one calls
-        /// StartDownload again with the saved link, which resumes from the bytes already on disk.
-        /// On loss the download is aborted without the cancel flag, so the partial file is kept.
+        /// StartUpload or StartDownload again with the saved link; a download resumes from the bytes
+        /// already on disk. On loss the upload is cancelled and the download is aborted without the
+        /// cancel flag, so the partial file is kept.
         /// </summary>
         public void NetworkChangedCallback(object sender, EventArgs e)
         {
@@ -469,12 +472,16 @@ namespace FileStore.View
                         }
                         else if (!string.IsNullOrWhiteSpace(CurrentUrl))
                         {
-                            StartDownload(CurrentUrl, CurrentItem);
+                            if (CurrentItem.ToUpload)
+                                StartUpload(CurrentUrl, CurrentItem);
+                            else
+                                StartDownload(CurrentUrl, CurrentItem);
                         }
                     }
                     else
                     {
                         StopDownload(false);
+                        StopUpload();
                         Utility.LogMessage("Internet is not Available");
                     }
                 }
