@@ -130,11 +130,11 @@ namespace NixService.Applications
 
                     if (lstAppsToUninstall.Count != 0)
                     {
+                        // A reply that came after an earlier call timed out is dropped first.
+                        uwpAppsEvent.Reset();
                         Pipe.RemoveUWPApps(string.Join(",", lstAppsToUninstall));
-                        // Waits up to 20 seconds; on timeout, whatever UWPRemoveAppsResult last
-                        // held is returned.
-                        uwpAppsEvent.WaitOne(20000);
-                        result = UWPRemoveAppsResult;
+                        // Waits up to 20 seconds; a timeout counts as failed.
+                        result = uwpAppsEvent.WaitOne(20000) && UWPRemoveAppsResult;
                     }
                 }
 
@@ -314,6 +314,8 @@ namespace NixService.Applications
         {
             if (UtilityClass.GetWin10Version() != -1)
             {
+                // A reply that came after an earlier call timed out is dropped first.
+                appsResetEvent.Reset();
                 Pipe.GetUWPAppsList();
                 // After 20 seconds without a reply the previous UWPApps value is returned, which
                 // may be null.
@@ -417,23 +419,31 @@ namespace NixService.Applications
                 else
                 {
 
-                    RegistryKey appKey = Registry.LocalMachine.OpenSubKey(appKeyPath);
-                    if (appKey != null)
+                    using (RegistryKey appKey = Registry.LocalMachine.OpenSubKey(appKeyPath))
                     {
-                        // Throws if UninstallString is missing; the catch then returns false.
-                        string uninstaller = appKey.GetValue("UninstallString").ToString();
-                        if (!uninstaller.Contains("/"))
+                        if (appKey != null)
                         {
-                            Pipe.LaunchProcess(uninstaller, null, false);
+                            // Throws if UninstallString is missing; the catch then returns false.
+                            string uninstaller = appKey.GetValue("UninstallString").ToString();
+                            if (uninstaller.StartsWith("\""))
+                            {
+                                // A quoted path is the program, whatever arguments follow it.
+                                int pathEnd = uninstaller.IndexOf('"', 1);
+                                Pipe.LaunchProcess(uninstaller.Substring(1, pathEnd - 1), uninstaller.Substring(pathEnd + 1).Trim(), false);
+                            }
+                            else if (!uninstaller.Contains("/"))
+                            {
+                                Pipe.LaunchProcess(uninstaller, null, false);
+                            }
+                            else
+                            {
+                                string[] uninstallInfo = uninstaller.Split(new char[] { '/' }, 2);
+                                string exePath = uninstallInfo[0].Replace("\"", string.Empty);
+                                string uninstallOptions = "/" + uninstallInfo[1];
+                                Pipe.LaunchProcess(exePath, uninstallOptions, false);
+                            }
+                            appKey.Close();
                         }
-                        else
-                        {
-                            string[] uninstallInfo = uninstaller.Split(new char[] { '/' }, 2);
-                            string exePath = uninstallInfo[0].Replace("\"", string.Empty);
-                            string uninstallOptions = "/" + uninstallInfo[1];
-                            Pipe.LaunchProcess(exePath, uninstallOptions, false);
-                        }
-                        appKey.Close();
                     }
                 }
                 // True means the uninstaller was launched, not that it succeeded.

@@ -134,6 +134,7 @@ namespace NixService.Connection
             }
             catch (Exception exp)
             {
+                (exp as WebException)?.Response?.Close();
                 Logger.LogException(exp);
                 return false;
             }
@@ -281,6 +282,7 @@ namespace NixService.Connection
             }
             catch (Exception exp)
             {
+                (exp as WebException)?.Response?.Close();
                 Logger.LogException(exp);
             }
             finally

@@ -45,7 +45,7 @@ namespace NixService.Job
                     if (deviceInfoJobId == "-1")
                     {
                         // Insert device info job into a database.
-                        sqlCommand = "INSERT INTO Jobs VALUES(NULL, @jobName, @jobType, @jobXml, @jobStatus)";
+                        sqlCommand = "INSERT INTO Jobs(_id,jobName,jobType,jobXml,jobStatus) VALUES(NULL, @jobName, @jobType, @jobXml, @jobStatus)";
                         args = new String[] { "@jobName", "@jobType", "@jobXml", "@jobStatus" };
                         val = new String[] { job.jobName.ToString(), job.jobType.ToString(), job.jobXml, job.jobStatus.ToString() };
                     }
@@ -60,7 +60,7 @@ namespace NixService.Job
                 else
                 {
                     // Insert into a database.
-                     sqlCommand = "INSERT INTO Jobs VALUES(NULL, @jobName, @jobType, @jobXml, @jobStatus)";
+                     sqlCommand = "INSERT INTO Jobs(_id,jobName,jobType,jobXml,jobStatus) VALUES(NULL, @jobName, @jobType, @jobXml, @jobStatus)";
                    args = new String[] { "@jobName", "@jobType", "@jobXml", "@jobStatus" };
                     val = new String[] { job.jobName.ToString(), job.jobType.ToString(), job.jobXml, job.jobStatus.ToString() };
 
