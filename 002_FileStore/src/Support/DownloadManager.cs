@@ -293,7 +293,7 @@ namespace FileStore.Support
                 if(string.IsNullOrWhiteSpace(json) == false)
                 {
                     FileSharingPolicyModel syncModel = Utility.GetFileSharingPolicyModel(false, json);
-                    if(syncModel != null)
+                    if(syncModel != null && syncModel.subItemsJsonArray != null)
                     {
                         var syncedItems = syncModel.subItemsJsonArray;
                         FileSharingPolicyModel currentalItems = Utility.GetFileSharingPolicyModel(false, null);
