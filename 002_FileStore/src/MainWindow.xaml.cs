@@ -111,7 +111,7 @@ namespace FileStore
                 var watcher = new FileSystemWatcher
                 {
                     Path = ApplicationConstants.DefaultFolderPath,
-                    Filter = "File_Store.txt",
+                    Filter = ApplicationConstants.FileStoreFileName,
                     NotifyFilter = NotifyFilters.LastWrite
                 };
                 watcher.Changed += Watcher_Changed;
@@ -596,7 +596,7 @@ namespace FileStore
                 {
                     var fileName = selectedList[0].fileName;
                     var fileSize = Utility.GetSize(selectedList[0].fileSize).ToString();
-                    var dialog = new NotificationBox($"Are you sure you want to delete this file ?\n{fileName} \nSize : {fileSize}");
+                    var dialog = new NotificationBox(string.Format(ApplicationConstants.SingleFileDelMsg, fileName, fileSize));
                     dialog.OnOKClick += (s, h) =>
                     {
                         DeleteFiles(selectedList);
@@ -606,7 +606,7 @@ namespace FileStore
                 else
                 {
                     var fileCount = selectedList.Count.ToString();
-                    var dialog = new NotificationBox($"Are you sure you want to delete {fileCount} downloaded files?");
+                    var dialog = new NotificationBox(string.Format(ApplicationConstants.MultipleFileDelMsg, fileCount));
                     dialog.OnOKClick += (s, h) =>
                     {
                         DeleteFiles(selectedList);
@@ -620,11 +620,11 @@ namespace FileStore
                 // were found.
                 if (items.Count == 1)
                 {
-                    Utility.ShowToast("No downloaded file found to delete");
+                    Utility.ShowToast(ApplicationConstants.FileNotFound);
                 }
                 else
                 {
-                    Utility.ShowToast("No downloaded files found to delete");
+                    Utility.ShowToast(ApplicationConstants.FilesNotFound);
                 }
             }
         }
@@ -943,7 +943,7 @@ namespace FileStore
                     }
                     else
                     {
-                        MessageBox.Show("The destination already has a file named \"" + fileModel.fileName + "\"", "Can't upload this File", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBox.Show(ApplicationConstants.FilePresentMsg + "\"" + fileModel.fileName + "\"", ApplicationConstants.UploadErrorMsg, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     }
                 }
             }

@@ -426,7 +426,7 @@ namespace FileStore.Common
         /// <returns></returns>
         public static string GetHomeFolderGUID()
         {
-            var path = string.Format("{0}/File Store/Users/{1}/", MainWindow.NixSettings.CustomerID, MainWindow.NixSettings.DeviceUserID);
+            var path = string.Format(ApplicationConstants.HomeString, MainWindow.NixSettings.CustomerID, MainWindow.NixSettings.DeviceUserID);
             // The folder GUID is the Base64 of its UTF-8 path, so it changes whenever CustomerID
             // or DeviceUserID changes.
             return Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(path));
@@ -438,7 +438,7 @@ namespace FileStore.Common
         /// <returns></returns>
         public static string GetSharedFolderGUID()
         {
-            var path = string.Format("{0}/File Store/Shared/", MainWindow.NixSettings.CustomerID);
+            var path = string.Format(ApplicationConstants.SharedString, MainWindow.NixSettings.CustomerID);
             return Convert.ToBase64String(ASCIIEncoding.UTF8.GetBytes(path));
         }
 
@@ -468,7 +468,7 @@ namespace FileStore.Common
         /// <returns></returns>
         public static string GetFileStoreFilePath()
         {
-            return Path.Combine(ApplicationConstants.DefaultFolderPath, "File_Store.txt");
+            return Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.FileStoreFileName);
         }
 
         /// <summary>
@@ -574,7 +574,7 @@ namespace FileStore.Common
         /// </summary>
         public static void ClearFileStore()
         {
-            string nixServerSettingspath = Path.Combine(ApplicationConstants.DefaultFolderPath, "NixServerSettings.txt");
+            string nixServerSettingspath = Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.NixServerSettings);
             if (File.Exists(nixServerSettingspath))
             {
                 NixServerSettings nixServerSettings = ParseData(File.ReadAllText(nixServerSettingspath));
@@ -600,7 +600,7 @@ namespace FileStore.Common
                 // starting point.
                 string NixServerSetting = GetNixServerSettings();
                 LogMessage("NixServerSettings file not present creating new setting" + NixServerSetting);
-                File.WriteAllText(Path.Combine(ApplicationConstants.DefaultFolderPath, "NixServerSettings.txt"), NixServerSetting);
+                File.WriteAllText(Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.NixServerSettings), NixServerSetting);
             }
         }
 
@@ -638,7 +638,7 @@ namespace FileStore.Common
         /// <param name="items">The items.</param>
         private static void AddSharedDirectory(ref ObservableCollection<FileSharingPolicyModel> items)
         {
-            var path = string.Format("{0}/File Store/Shared/", MainWindow.NixSettings.CustomerID);
+            var path = string.Format(ApplicationConstants.SharedString, MainWindow.NixSettings.CustomerID);
             FileSharingPolicyModel SharedModel = new FileSharingPolicyModel()
             {
                 isFile = false,
@@ -661,7 +661,7 @@ namespace FileStore.Common
         /// <param name="items">The items.</param>
         private static void AddHomeDirectory(ref ObservableCollection<FileSharingPolicyModel> items)
         {
-            var path = string.Format("{0}/File Store/Users/{1}/", MainWindow.NixSettings.CustomerID, MainWindow.NixSettings.DeviceUserID);
+            var path = string.Format(ApplicationConstants.HomeString, MainWindow.NixSettings.CustomerID, MainWindow.NixSettings.DeviceUserID);
             FileSharingPolicyModel HomeModel = new FileSharingPolicyModel()
             {
                 isFile = false,
@@ -762,7 +762,7 @@ namespace FileStore.Common
 
                 string NixServerSetting = GetNixServerSettings();
                 LogMessage("New Server Settings " + NixServerSetting);
-                File.WriteAllText(Path.Combine(ApplicationConstants.DefaultFolderPath, "NixServerSettings.txt"), NixServerSetting);
+                File.WriteAllText(Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.NixServerSettings), NixServerSetting);
             }
             catch (Exception ex)
             {

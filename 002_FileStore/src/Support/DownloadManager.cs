@@ -29,7 +29,7 @@ namespace FileStore.Support
 
         internal static void SendRequest(string xmlData, Action<string> receivedS3BaseUrl)
         {
-            SendRequest(xmlData, "deviceservices.ashx", false, receivedS3BaseUrl);
+            SendRequest(xmlData, ApplicationConstants.devServiceURL, false, receivedS3BaseUrl);
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace FileStore.Support
                 string prefix = GetPrefix();
                 webInfo.request = (HttpWebRequest)WebRequest.Create(new Uri(prefix + ServerPath + pagePath, UriKind.Absolute));
                 webInfo.request.AllowWriteStreamBuffering = true;
-                webInfo.request.Timeout = -1; // Timeout.Infinite;
+                webInfo.request.Timeout = Timeout.Infinite;
                 webInfo.request.Method = "POST";
 
                 // The empty proxy means the system proxy settings are bypassed.
@@ -301,7 +301,7 @@ namespace FileStore.Support
                         {
                             var newItems = currentalItems.subItemsJsonArray;
                             Utility.MergeFolderData(ref newItems, syncedItems);
-                            Utility.WriteToFile(Utility.SerializeModel(newItems), Path.Combine(ApplicationConstants.DefaultFolderPath, "File_Store.txt"));
+                            Utility.WriteToFile(Utility.SerializeModel(newItems), Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.FileStoreFileName));
                             ReceivedResponse("Sync Completed");
                             return;
                         }
