@@ -595,7 +595,7 @@ namespace FileStore
                 if (selectedList.Count == 1)
                 {
                     var fileName = selectedList[0].fileName;
-                    var fileSize = Utility.GetSize(selectedList[0].fileSize).ToString();
+                    var fileSize = Utility.GetSize(selectedList[0].fileSize);
                     var dialog = new NotificationBox(string.Format(ApplicationConstants.SingleFileDelMsg, fileName, fileSize));
                     dialog.OnOKClick += (s, h) =>
                     {
@@ -915,7 +915,7 @@ namespace FileStore
 
 
                     bool isAvailable = false;
-                    for (int i = 0; i < currentModel.subItemsJsonArray.Count(); i++)
+                    for (int i = 0; i < currentModel.subItemsJsonArray.Count; i++)
                     {
                         var item = currentModel.subItemsJsonArray[i];
                         if (item.GUID == fileModel.GUID && item.fileExtension == fileModel.fileExtension)

@@ -318,7 +318,7 @@ namespace FileStore.Common
             getAllS3BaseUrls(mainListItems, ref s3BaseUrls);
             // Only recursive folders add their URL, so with two such folders the result is
             // "a/,b/".
-            return string.Join(",", s3BaseUrls.ToArray().Select(x => x.ToString())).TrimEnd(',');
+            return string.Join(",", s3BaseUrls).TrimEnd(',');
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace FileStore.Common
             {
                 // A file counts as downloaded only when its size on disk equals the listed size; a
                 // partial or stale file counts as not downloaded.
-                downloaded = (new FileInfo(filePath).Length == fileModel.fileSize) ? true : false;
+                downloaded = new FileInfo(filePath).Length == fileModel.fileSize;
             }
             return downloaded;
         }

@@ -63,13 +63,11 @@ namespace FileStore.Common
                 // The writer must be flushed before reading the stream, or the last elements would
                 // be missing.
                 w.Flush();
-                byte[] temp = new byte[outputStream.Length];
-                temp = outputStream.ToArray();
+                byte[] temp = outputStream.ToArray();
                 // The bytes may begin with a UTF-8 byte order mark, which is kept in the returned
                 // string.
                 output = Encoding.UTF8.GetString(temp, 0, temp.Length);
                 outputStream.Close();
-                temp = null;
             }
             catch (Exception ex)
             {
@@ -131,11 +129,9 @@ namespace FileStore.Common
                 w.WriteEndDocument();
 
                 w.Flush();
-                byte[] temp = new byte[outputStream.Length];
-                temp = outputStream.ToArray();
+                byte[] temp = outputStream.ToArray();
                 output = Encoding.UTF8.GetString(temp, 0, temp.Length);
                 outputStream.Close();
-                temp = null;
             }
             catch (Exception ex)
             {
@@ -201,11 +197,9 @@ namespace FileStore.Common
                 w.WriteEndDocument();
 
                 w.Flush();
-                byte[] temp = new byte[outputStream.Length];
-                temp = outputStream.ToArray();
+                byte[] temp = outputStream.ToArray();
                 output = Encoding.UTF8.GetString(temp, 0, temp.Length);
                 outputStream.Close();
-                temp = null;
             }
             catch (Exception ex)
             {

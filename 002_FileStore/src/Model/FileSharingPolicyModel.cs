@@ -97,7 +97,7 @@ namespace FileStore.Model
                 {
                     // Double division truncated, e.g. 2047 of 2048 bytes gives 99.95, so 99; 100
                     // shows only when complete.
-                    downloadProgress = int.Parse(System.Math.Truncate(BytesDownloaded / TotalBytes * 100).ToString());
+                    downloadProgress = (int)System.Math.Truncate(BytesDownloaded / TotalBytes * 100);
                 }
                 return downloadProgress;
             }
@@ -143,7 +143,7 @@ namespace FileStore.Model
                 // pair.
                 if (TotalBytes == -1 && BytesDownloaded == -1)
                 {
-                    fileSize = string.Format("Size : {0} ", Utility.GetSize(double.Parse(this.fileSize.ToString())));
+                    fileSize = string.Format("Size : {0} ", Utility.GetSize(this.fileSize));
                 }
                 else
                 {

@@ -75,7 +75,7 @@ namespace FileStore.Support
                 webInfo.request.Method = "POST";
 
                 // The empty proxy means the system proxy settings are bypassed.
-                webInfo.request.Proxy = GlobalProxySelection.GetEmptyWebProxy(); ;
+                webInfo.request.Proxy = GlobalProxySelection.GetEmptyWebProxy();
 
                 webInfo.request.ContentType = "text/xml";
                 // RequestReady reads this same header to decide whether to gzip the body, which
@@ -167,7 +167,7 @@ namespace FileStore.Support
                 {
                     using (var streamReader = new StreamReader(stream, Encoding.UTF8))
                     {
-                        string str = streamReader.ReadToEnd();
+                        streamReader.ReadToEnd();
                     }
                 }
 

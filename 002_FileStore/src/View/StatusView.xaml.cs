@@ -254,10 +254,7 @@ namespace FileStore.View
         {
             try
             {
-                double bytesIn = double.Parse(e.BytesSent.ToString());
-                double totalBytes = double.Parse(e.TotalBytesToSend.ToString());
-
-                this.UpdateProgress(bytesIn, totalBytes);
+                this.UpdateProgress(e.BytesSent, e.TotalBytesToSend);
             }
             catch (Exception ex)
             {
