@@ -365,10 +365,10 @@ namespace FileStore
                         // The current folder is pushed before moving, so the back button is shown
                         // by the check inside GotoSelectedFolder.
                         PushToStack(CurrentModel);
-                        var previousModel = Utility.FindFileSharingModel(currentItem.GUID, MainModel);
-                        if (previousModel == null)
-                            previousModel = currentItem;
-                        GotoSelectedFolder(previousModel);
+                        var selectedModel = Utility.FindFileSharingModel(currentItem.GUID, MainModel);
+                        if (selectedModel == null)
+                            selectedModel = currentItem;
+                        GotoSelectedFolder(selectedModel);
                     }
                 }
             }

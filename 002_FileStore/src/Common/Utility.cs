@@ -84,21 +84,21 @@ namespace FileStore.Common
         public static FileSharingPolicyModel GetFileSharingPolicyModel(bool includeHomeShared = true, string contents = null)
         {
             FileSharingPolicyModel fileSharingPolicyModel = new FileSharingPolicyModel();
-            string fileStorepath = contents;
+            string fileStoreData = contents;
             // Explicit contents take priority; the cached listing file is read only when none are
             // given.
-            if (string.IsNullOrWhiteSpace(fileStorepath))
+            if (string.IsNullOrWhiteSpace(fileStoreData))
             {
-                string taskDataPath = GetFileStoreFilePath();
+                string fileStoreFilePath = GetFileStoreFilePath();
 
-                if (File.Exists(taskDataPath))
+                if (File.Exists(fileStoreFilePath))
                 {
-                    fileStorepath = File.ReadAllText(taskDataPath);
+                    fileStoreData = File.ReadAllText(fileStoreFilePath);
                 }
             }
             // A missing or empty cache gives an empty list, so the Shared and Home entries below
             // still have a collection to go into.
-            if (string.IsNullOrWhiteSpace(fileStorepath))
+            if (string.IsNullOrWhiteSpace(fileStoreData))
             {
                 fileSharingPolicyModel.subItemsJsonArray = new ObservableCollection<FileSharingPolicyModel>();
 
@@ -106,7 +106,7 @@ namespace FileStore.Common
             else
             {
                 // This is null when the text fails to parse.
-                fileSharingPolicyModel.subItemsJsonArray = GetSubJsonArray(fileStorepath);
+                fileSharingPolicyModel.subItemsJsonArray = GetSubJsonArray(fileStoreData);
             }
             // Shared and Home are added only when missing, so a listing loaded twice never ends up
             // with duplicate root folders.
@@ -198,22 +198,22 @@ namespace FileStore.Common
                 XmlReader r = XmlReader.Create(ms);
 
                 // Parse the file and display each of the nodes.
-                string Nodekeyvalue = "";
-                string Nodekey = "";
+                string nodePath = "";
+                string nodeName = "";
                 bool blank = false;
-                List<int> intvalue = new List<int>();
+                List<int> nameLengths = new List<int>();
                 while (r.Read())
                 {
                     // A self-closing element adds a null entry under the current path plus its own
                     // name, and its name is never pushed, because no EndElement follows it.
                     if (r.NodeType == XmlNodeType.Element && r.IsEmptyElement)
                     {
-                        Nodekey = r.Name;
-                        if (!ValueArray.ContainsKey(Nodekeyvalue + Nodekey))
+                        nodeName = r.Name;
+                        if (!ValueArray.ContainsKey(nodePath + nodeName))
                         {
-                            ValueArray[Nodekeyvalue + Nodekey] = new List<string>();
+                            ValueArray[nodePath + nodeName] = new List<string>();
                         }
-                        ValueArray[Nodekeyvalue + Nodekey].Add(null);
+                        ValueArray[nodePath + nodeName].Add(null);
                     }
                     else
                     {
@@ -223,22 +223,22 @@ namespace FileStore.Common
                             // any text, a null is recorded so that list indexes stay aligned
                             // across sibling records.
                             blank = true;
-                            Nodekey = r.Name;
-                            Nodekeyvalue += Nodekey;
+                            nodeName = r.Name;
+                            nodePath += nodeName;
                             // Each name length is pushed so the end tag can cut exactly that many
                             // characters off the path.
-                            intvalue.Add(Nodekey.Length);
+                            nameLengths.Add(nodeName.Length);
                         }
                         if (r.NodeType == XmlNodeType.Text)
                         {
                             blank = false;
                             string nodevalue = r.ReadContentAsString();
 
-                            if (!ValueArray.ContainsKey(Nodekeyvalue))
+                            if (!ValueArray.ContainsKey(nodePath))
                             {
-                                ValueArray[Nodekeyvalue] = new List<string>();
+                                ValueArray[nodePath] = new List<string>();
                             }
-                            ValueArray[Nodekeyvalue].Add(nodevalue);
+                            ValueArray[nodePath].Add(nodevalue);
 
                         }
                         if (r.NodeType == XmlNodeType.CDATA)
@@ -246,26 +246,26 @@ namespace FileStore.Common
                             blank = false;
                             string nodevalue = r.ReadContentAsString();
 
-                            if (!ValueArray.ContainsKey(Nodekeyvalue))
+                            if (!ValueArray.ContainsKey(nodePath))
                             {
-                                ValueArray[Nodekeyvalue] = new List<string>();
+                                ValueArray[nodePath] = new List<string>();
                             }
-                            ValueArray[Nodekeyvalue].Add(nodevalue);
+                            ValueArray[nodePath].Add(nodevalue);
                         }
                         if (r.NodeType == XmlNodeType.EndElement)
                         {
                             if (blank)
                             {
-                                if (!ValueArray.ContainsKey(Nodekeyvalue))
+                                if (!ValueArray.ContainsKey(nodePath))
                                 {
-                                    ValueArray[Nodekeyvalue] = new List<string>();
+                                    ValueArray[nodePath] = new List<string>();
                                 }
-                                ValueArray[Nodekeyvalue].Add(null);
+                                ValueArray[nodePath].Add(null);
                             }
                             // Pops the last element name: for path "ResponseStatus" with lengths
                             // [8,6], this gives "Response".
-                            Nodekeyvalue = Nodekeyvalue.Remove(Nodekeyvalue.Length - intvalue[intvalue.Count - 1], intvalue[intvalue.Count - 1]);
-                            intvalue.RemoveAt(intvalue.Count - 1);
+                            nodePath = nodePath.Remove(nodePath.Length - nameLengths[nameLengths.Count - 1], nameLengths[nameLengths.Count - 1]);
+                            nameLengths.RemoveAt(nameLengths.Count - 1);
                         }
                     }
                 }
@@ -485,8 +485,8 @@ namespace FileStore.Common
                 // If the update has no Shared or Home entry, it is a root-level refresh: the list
                 // is rebuilt as Shared, then Home, then the new items, and older entries are
                 // dropped.
-                var newResponse = newData.Where(x => x.GUID == sharedId || x.GUID == homeId).FirstOrDefault();
-                if (newResponse == null)
+                var sharedOrHome = newData.Where(x => x.GUID == sharedId || x.GUID == homeId).FirstOrDefault();
+                if (sharedOrHome == null)
                 {
                     ObservableCollection<FileSharingPolicyModel> newList = new ObservableCollection<FileSharingPolicyModel>();
                     FileSharingPolicyModel share = mainList.Where(x => x.GUID == sharedId).FirstOrDefault();
@@ -510,14 +510,14 @@ namespace FileStore.Common
                         // An existing GUID is replaced at the same position, so order and the
                         // ObservableCollection change notices are kept; unknown GUIDs are added at
                         // the end.
-                        FileSharingPolicyModel dict = mainList.Where(x => x.GUID.Equals(data.GUID)).FirstOrDefault();
-                        if (dict == null)
+                        FileSharingPolicyModel existing = mainList.Where(x => x.GUID.Equals(data.GUID)).FirstOrDefault();
+                        if (existing == null)
                         {
                             mainList.Add(data);
                         }
                         else
                         {
-                            mainList[mainList.IndexOf(dict)] = data;
+                            mainList[mainList.IndexOf(existing)] = data;
                         }
                     }
                 }

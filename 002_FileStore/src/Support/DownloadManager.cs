@@ -270,14 +270,14 @@ namespace FileStore.Support
             }
         }
 
-        private static void HandleDownloadMessage(Dictionary<string, List<string>> dOMArray)
+        private static void HandleDownloadMessage(Dictionary<string, List<string>> domArray)
         {
-            ReceivedResponse(Utility.GetKeyValue(dOMArray, "ResponseDownloadURL", 0));
+            ReceivedResponse(Utility.GetKeyValue(domArray, "ResponseDownloadURL", 0));
         }
 
-        private static void HandleUploadMessage(Dictionary<string, List<string>> dOMArray)
+        private static void HandleUploadMessage(Dictionary<string, List<string>> domArray)
         {
-            ReceivedResponse(Utility.GetKeyValue(dOMArray, "ResponseUploadURL", 0));
+            ReceivedResponse(Utility.GetKeyValue(domArray, "ResponseUploadURL", 0));
         }
 
         /// <summary>
@@ -285,21 +285,21 @@ namespace FileStore.Support
         /// Completed" is sent only after the write. Any missing piece or exception sends "Sync
         /// Failed".
         /// </summary>
-        private static void HandleFolderData(Dictionary<string, List<string>> dOMArray)
+        private static void HandleFolderData(Dictionary<string, List<string>> domArray)
         {
             try
             {
-                string json = Utility.GetKeyValue(dOMArray, "ResponseFoldersJSON", 0);
+                string json = Utility.GetKeyValue(domArray, "ResponseFoldersJSON", 0);
                 if(string.IsNullOrWhiteSpace(json) == false)
                 {
                     FileSharingPolicyModel syncModel = Utility.GetFileSharingPolicyModel(false, json);
                     if(syncModel != null && syncModel.subItemsJsonArray != null)
                     {
                         var syncedItems = syncModel.subItemsJsonArray;
-                        FileSharingPolicyModel currentalItems = Utility.GetFileSharingPolicyModel(false, null);
-                        if(currentalItems != null && currentalItems.subItemsJsonArray != null)
+                        FileSharingPolicyModel currentItems = Utility.GetFileSharingPolicyModel(false, null);
+                        if(currentItems != null && currentItems.subItemsJsonArray != null)
                         {
-                            var newItems = currentalItems.subItemsJsonArray;
+                            var newItems = currentItems.subItemsJsonArray;
                             Utility.MergeFolderData(ref newItems, syncedItems);
                             Utility.WriteToFile(Utility.SerializeModel(newItems), Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.FileStoreFileName));
                             ReceivedResponse("Sync Completed");
