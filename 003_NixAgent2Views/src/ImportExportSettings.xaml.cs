@@ -199,10 +199,10 @@ namespace NixAgent2.Views
                     ShowRing();
                     Thread.Sleep(3000);
 
-                    NixSettings NS = new NixSettings();
-                    NS.CheckSettings();
-                    MainWindow.mainWindow.SettingsView.nixService = NS.EnableNix;
-                    MainWindow.mainWindow.NixSettings = NS;
+                    NixSettings settings = new NixSettings();
+                    settings.CheckSettings();
+                    MainWindow.mainWindow.SettingsView.nixService = settings.EnableNix;
+                    MainWindow.mainWindow.NixSettings = settings;
                     SettingsHelper.Save(MainWindow.mainWindow.NixSettings);
                     MainWindow.mainWindow.RefreshSettings();
                     NixAgentUtility.ClearAllData();

@@ -124,16 +124,16 @@ namespace NixAgent2.Views
         /// Backing flag for whether the background service is treated as running. It is only
         /// flipped by the list command and is not read back from the service controller.
         /// </summary>
-        private bool _value = false;
+        private bool _nixService = false;
         public bool nixService
         {
             get
             {
-                return _value;
+                return _nixService;
             }
             set
             {
-                _value = value;
+                _nixService = value;
                 // Raises "NixService" rather than "nixService" because the checkbox binds to the
                 // read-only NixService wrapper.
                 OnPropertyChanged("NixService");
