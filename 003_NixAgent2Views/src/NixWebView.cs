@@ -54,7 +54,7 @@ namespace NixAgent2.Views
         {
             int option = 3;
             int* pointer = &option;
-            Win32.InternetSetOption(0, 81, new IntPtr(pointer), 4);
+            Win32.InternetSetOption(IntPtr.Zero, 81, new IntPtr(pointer), 4);
         }
 
         #endregion // end of methods

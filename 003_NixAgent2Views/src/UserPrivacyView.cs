@@ -48,15 +48,13 @@ namespace NixAgent2.Views
 		/// </summary>
 		private void OpenRSPermissionPopup()
 		{
-			Grid UserPrivacyGrid = this.UserPrivacyGrid;
 			UserPrivacyGrid.IsEnabled = false;
 			UserPrivacyGrid.Opacity = 0.5;
 
-			Grid rsPermissionPanel = this.RSPermissionPanel;
-			rsPermissionPanel.Visibility = Visibility.Visible;
+			RSPermissionPanel.Visibility = Visibility.Visible;
 			RemoteSupportPermission rsPermission = new RemoteSupportPermission();
-			rsPermissionPanel.Children.Clear();
-			rsPermissionPanel.Children.Add(rsPermission);
+			RSPermissionPanel.Children.Clear();
+			RSPermissionPanel.Children.Add(rsPermission);
 		}
 
 		/// <summary>

@@ -9,15 +9,9 @@ namespace NixAgent2.Utility
 	public static class Win32
 	{
 		/// <summary>
-		/// Set a WinInet option, such as clearing the cache, for the given handle
+		/// Set a WinInet option, such as clearing the cache or the cookie behaviour, for the given handle
 		/// </summary>
 		[DllImport("wininet.dll")]
 		public static extern bool InternetSetOption(IntPtr hInternet, int dwOption, IntPtr lpBuffer, int dwBufferLength);
-
-		/// <summary>
-		/// Set a WinInet option, such as the cookie behaviour, for the given handle
-		/// </summary>
-		[DllImport("wininet.dll")]
-		public static extern bool InternetSetOption(int hInternet, int dwOption, IntPtr lpBuffer, int dwBufferLength);
 	}
 }
