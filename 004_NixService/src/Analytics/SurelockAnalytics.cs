@@ -93,7 +93,7 @@ namespace NixService.Analytics
             {
                 // Spaces are removed before "Startedat" is replaced, so a "Started at" column
                 // becomes the "time" key that GetField reformats.
-                headers = GetFields(data).Select(x => x.Replace(" ", "").Replace("Startedat", "Time").ToLower()); ;
+                headers = GetFields(data).Select(x => x.Replace(" ", "").Replace("Startedat", "Time").ToLower());
             }
             return headers;
         }

@@ -309,12 +309,12 @@ namespace NixService.Connection
         {
             MemoryStream ms = new MemoryStream();
             byte[] buffer = new byte[4096];
-            int x;
+            int bytesRead;
             do
             {
-                x = responseStream.Read(buffer, 0, buffer.Length);
-                ms.Write(buffer, 0, x);
-            } while (x > 0);
+                bytesRead = responseStream.Read(buffer, 0, buffer.Length);
+                ms.Write(buffer, 0, bytesRead);
+            } while (bytesRead > 0);
 
             return ms;
         }

@@ -108,7 +108,7 @@ namespace NixService.DataUsage
             DateTime lastUpdateTime = Convert.ToDateTime(settings.LastDataUsageSyncTime);
             // Whole days only: a last sync 23 hours ago gives 0, so nothing is sent until 24 hours
             // have passed.
-            int days = (int)(currentTime - lastUpdateTime).Days;
+            int days = (currentTime - lastUpdateTime).Days;
 
             if (forceSync || days >= 1)
             {
