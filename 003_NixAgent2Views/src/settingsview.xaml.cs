@@ -6,8 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using System.Diagnostics; // For Process class
-using System.Threading.Tasks; // For Task class
+using System.Threading.Tasks;
 using System.ServiceProcess;
 using UIUtility.Controls;
 using NixUtility.Settings;

@@ -13,8 +13,7 @@ namespace FileStore.Common
         /// </summary>
         internal static T LoadFromDocumentFormat(Type[] extraTypes, string path, IsolatedStorageFile isolatedStorageFolder)
         {
-            T list;
-            list = default(T);
+            T list = default(T);
             using (TextReader reader = CreateTextReader(isolatedStorageFolder, path))
             {
                 list = CreateXmlSerializer(extraTypes).Deserialize(reader) as T;
