@@ -301,7 +301,7 @@ namespace FileStore.Support
                         {
                             var newItems = currentItems.subItemsJsonArray;
                             Utility.MergeFolderData(ref newItems, syncedItems);
-                            Utility.WriteToFile(Utility.SerializeModel(newItems), Path.Combine(ApplicationConstants.DefaultFolderPath, ApplicationConstants.FileStoreFileName));
+                            Utility.WriteToFile(Utility.SerializeModel(newItems), Utility.GetFileStoreFilePath());
                             ReceivedResponse("Sync Completed");
                             return;
                         }
